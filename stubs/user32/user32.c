@@ -8,23 +8,25 @@
 int SetForegroundWindow(int hWnd)
 {
     Display *display = XOpenDisplay(NULL);
-    Window window = (Window)(unsigned int)hWnd, root, parent = 0, *children;
+    Window window = (Window)(unsigned int)hWnd, root, parent, *children;
     unsigned int count;
     XWindowAttributes attributes;
-    int result = 0;
+    int topLevel = 0, result = 0;
 
     if (display == NULL)
         return 0;
 
-    while (parent != root && XQueryTree(display, window, &root, &parent, &children, &count)) {
+    while (!topLevel && XQueryTree(display, window, &root, &parent, &children, &count)) {
         if (children != NULL)
             XFree(children);
 
-        if (parent != root)
+        topLevel = parent == root;
+
+        if (!topLevel)
             window = parent;
     }
 
-    if (parent == root && XGetWindowAttributes(display, window, &attributes) && attributes.map_state == IsViewable) {
+    if (topLevel && XGetWindowAttributes(display, window, &attributes) && attributes.map_state == IsViewable) {
         XRaiseWindow(display, window);
         XSetInputFocus(display, window, RevertToParent, CurrentTime);
         result = 1;
