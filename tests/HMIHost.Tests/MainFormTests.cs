@@ -112,7 +112,7 @@ public class MainFormTests
     {
         using TestHost host = new();
         host.Click("logOutToolStripMenuItem");
-        host.WaitFor(() => host.WebView.Source.AbsoluteUri == $"{host.Root}{LoginPath}?logout");
+        host.WaitForPage($"{LoginPath}?logout");
         Assert.Contains($"/{LoginPath}?logout", host.Requests);
     }
 
@@ -132,9 +132,9 @@ public class MainFormTests
         host.Navigate("page");
 
         host.Click("backToolStripMenuItem");
-        host.WaitFor(() => host.WebView.Source.AbsoluteUri == host.Root + "dashboard");
+        host.WaitForPage("dashboard");
 
         host.Click("forwardToolStripMenuItem");
-        host.WaitFor(() => host.WebView.Source.AbsoluteUri == host.Root + "page");
+        host.WaitForPage("page");
     }
 }

@@ -62,8 +62,11 @@ public sealed class TestHost : IDisposable
     public void Navigate(string path, string? landsOn = null)
     {
         Form.Invoke(new Action(() => WebView.Source = new Uri(new Uri(Root), path)));
-        WaitFor(() => WebView.Source.AbsoluteUri == new Uri(new Uri(Root), landsOn ?? path).AbsoluteUri);
+        WaitForPage(landsOn ?? path);
     }
+
+    /// <summary>Waits until the browser shows the path (or address).</summary>
+    public void WaitForPage(string path) => WaitFor(() => WebView.Source.AbsoluteUri == new Uri(new Uri(Root), path).AbsoluteUri);
 
     /// <summary>Waits until the condition, tested on the main form's thread, holds.</summary>
     public void WaitFor(Func<bool> condition) => Wait(() => OnUI(condition));
