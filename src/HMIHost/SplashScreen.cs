@@ -44,14 +44,13 @@ public class SplashScreen : Form
     {
         if (checkMinDelay)
         {
-            // This value is the elapsed time. Example: a call at 1500 ms retries after 2500 ms
-            // with the check skipped.
-            int remainingDelayTime = (int)(DateTime.UtcNow - m_startTime).TotalMilliseconds;
+            // Example: a call at 1500 ms retries after 2500 ms with the check skipped.
+            int elapsedTime = (int)(DateTime.UtcNow - m_startTime).TotalMilliseconds;
 
-            if (remainingDelayTime < MinVisibleTime)
+            if (elapsedTime < MinVisibleTime)
             {
                 ShowInFront();
-                ActionExtensions.DelayAndExecute(() => ShutDown(false), MinVisibleTime - remainingDelayTime);
+                ActionExtensions.DelayAndExecute(() => ShutDown(false), MinVisibleTime - elapsedTime);
                 return;
             }
         }
